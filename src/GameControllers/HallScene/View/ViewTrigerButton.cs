@@ -1,0 +1,9 @@
+using GameControllers.Core.View;
+using UnityEngine;
+
+namespace GameControllers.HallScene.View
+{
+    public class ViewTrigerButton : VRInteractableViewTrigerBase
+    {
+    }
+}
