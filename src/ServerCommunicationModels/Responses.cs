@@ -1,5 +1,5 @@
 using System;
-using GameControllers.HallScene.Posters.ViewPoster;
+using static GameControllers.HallScene.Posters.ViewPoster;
 
 namespace ServerCommunicationModels
 {

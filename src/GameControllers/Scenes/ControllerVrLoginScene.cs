@@ -40,7 +40,7 @@ namespace GameControllers.Scenes
             loginCanvas.GetComponent<RectTransform>().sizeDelta = new Vector2(2560f, 1440f);
             loginCanvas.transform.localPosition = new Vector3(0f, 14f, 1100f);
             loginCanvas.transform.localScale = Vector3.one;
-            Camera.main.farClipPlane = 5000f;
+            UnityEngine.Camera.main.farClipPlane = 5000f;
         }
         
         public override void RunSceneLogic()
