@@ -8,7 +8,7 @@ namespace Managers
 {
 	public class ManagerServerCommunication : IManager
 	{
-	    private const string SERVER_URL = "http://203.0.113.10/mobile/";
+	    private static string SERVER_URL => Environment.GetEnvironmentVariable("SERVER_URL") ?? "http://203.0.113.10/mobile/";
 	    
 	    private const string INIT_ROOM_URL = "room/initialRoom";
 	    private const string SIGN_IN_URL = "signIn";

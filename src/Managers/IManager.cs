@@ -1,0 +1,9 @@
+namespace Managers
+{
+    public interface IManager
+    {
+        void Init();
+
+        void Dispose();
+    }
+}
