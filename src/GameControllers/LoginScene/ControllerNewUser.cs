@@ -7,9 +7,9 @@ namespace GameControllers.LoginScene
 {
     public class ControllerNewUser : ControllerCanvasWithError
     {
-        private const string MAIL_REGEX = @"^(([^<>()[\]\\.,;:\s@\""]+(\.[^<>()[\]\\.,;:\s@\""]+)*)|(\"".+\""))@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\])|(([a-zA-Z\-0-9]+\.)+[a-zA-Z]{2,}))$";
+        internal const string MAIL_REGEX = @"^(([^<>()[\]\\.,;:\s@\""]+(\.[^<>()[\]\\.,;:\s@\""]+)*)|(\"".+\""))@((\[[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\.[0-9]{1,3}\])|(([a-zA-Z\-0-9]+\.)+[a-zA-Z]{2,}))$";
         
-        private const string INVALID_USER_EMAIL = "Invalid email";
+        internal const string INVALID_USER_EMAIL = "Invalid email";
         private const string INVALID_USER_ID = "Invalid CEEKER ID";
         private const string CONFIRM_PASSWORD = "Please confirm password";
         
