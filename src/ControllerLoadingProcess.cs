@@ -36,7 +36,7 @@ public class ControllerLoadingProcess : SingletoneViewControllerBase
             return;
         }
 
-        for(int i = 1; i <= count - _risedCount; i++)
+        for(int i = 1, toRise = count - _risedCount; i <= toRise; i++)
         {
             if (_risedCount == _animatorsArray.Length)
             {
