@@ -18,7 +18,7 @@ internal static class Play
 {
     public const string PASSWORD = "secret1";
     public const string AD = "https://www.youtube.com/watch?v=RhFMIRuHAL4";
-    public const string SIGN_IN_SCRIPT = "wait 3\ntype LoginScene/_login/_user {0}\ntype LoginScene/_login/_password " + PASSWORD + "\n{1}click LoginScene/_login/_login\nwait 4\n";
+    private const string SIGN_IN_SCRIPT = "wait 3\ntype LoginScene/_login/_user {0}\ntype LoginScene/_login/_password " + PASSWORD + "\n{1}click LoginScene/_login/_login\nwait 4\n";
 
     private static readonly Lazy<string> _serverUrl = new Lazy<string>(StartServer);
 

@@ -219,7 +219,7 @@ namespace UnityEngine
 
         public Vector3 localPosition { get; set; }
 
-        public Quaternion localRotation { get; set; } = Quaternion.identity;
+        internal Quaternion localRotation { get; set; } = Quaternion.identity;
 
         public Vector3 localScale { get; set; } = Vector3.one;
 
