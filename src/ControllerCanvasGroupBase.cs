@@ -56,6 +56,7 @@ public abstract class ControllerCanvasGroupBase : GameViewControllerBase
             yield return null;
             t += Time.deltaTime / duration;
         }
+        SetAlpha(resultAlpha);
 
         if (isActive)
         {
