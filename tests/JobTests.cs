@@ -151,6 +151,11 @@ public class JobTests
         Assert.Contains("HallScene/Sphere [MeshRenderer, ControllerSphericalVideo] position=(0, -100, 0)", shows[1]);
         Assert.Contains("HallScene/Hall/Screen1 [MeshRenderer] texture=" + Play.AD, shows[1]);
         Assert.DoesNotContain("Menu/_stop", shows[1]);
+
+        var broken = Play.Run(Play.SignIn(Play.NewAccount()) +
+            "gaze HallScene/Hall/Posters/14\nwait 1.1\ngaze HallScene/Hall/Posters/14/_button\nwait 3.5\nshow\n");
+        Assert.Contains("FadeEffect [MeshRenderer(off), ControllerFadeEffect]", broken);
+        Assert.Contains("Gaze/_gazeInputModule [GazeInputModule]\n", broken);
     }
 
     [Fact]

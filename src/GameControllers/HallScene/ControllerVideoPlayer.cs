@@ -60,6 +60,11 @@ namespace GameControllers.HallScene
             get { return _curentVideoType == VideoType.ADS; }
         }
 
+        /// <summary>
+        /// Set when the player could not start the clip of the last Play.
+        /// </summary>
+        public bool IsError { get; private set; }
+
         public override void Init()
         {
             // ControllerAds, ControllerSphericalVideo and ControllerTv must be registered before
@@ -70,6 +75,7 @@ namespace GameControllers.HallScene
             _controllerTv = GameSystem.ViewControllers.GetViewController<ControllerTv>();
             // The end of a clip drives VideoEnd, which returns the hall to the ad loop.
             _videoPlayer.AddEndReachedEvent(VideoEnd);
+            _videoPlayer.AddEncounteredErrorEvent(() => IsError = true);
         }
 
         public override void Dispose()
@@ -83,6 +89,7 @@ namespace GameControllers.HallScene
             // the exit transition.
             VideoStop(videoType);
             _curentVideoType = videoType;
+            IsError = false;
             switch (videoType)
             {
                 case VideoType.SPHERICAL:
@@ -126,7 +133,7 @@ namespace GameControllers.HallScene
 
         /// <summary>
         /// The fade covers the scene before the sphere moves. It stays until the player reports
-        /// IsPlaying, so the viewer never sees an empty sphere.
+        /// IsPlaying or an error, so the viewer never sees an empty sphere while the clip starts.
         /// </summary>
         private IEnumerator PlaySphericalVideo(string url)
         {
@@ -135,7 +142,7 @@ namespace GameControllers.HallScene
             yield return _controllerSphericalVideo.ShowSpherical();
             _videoPlayer.Path = url;
             _videoPlayer.Play();
-            while (!_videoPlayer.IsPlaying)
+            while (!_videoPlayer.IsPlaying && !IsError)
             {
                 yield return null;
             }
@@ -200,6 +207,7 @@ namespace GameControllers.HallScene
 
         /// <summary>
         /// When going from flat to flat, the screen stays visible and only its texture is reset.
+        /// From 360° to 360°, the sphere stays and the new clip's fade covers the switch.
         /// </summary>
         private void VideoStop(VideoType targetVideoType)
         {
@@ -213,7 +221,10 @@ namespace GameControllers.HallScene
                 switch (_curentVideoType.Value)
                 {
                     case VideoType.SPHERICAL:
-                        StartCoroutine(EndSphericalVideo());
+                        if (targetVideoType != VideoType.SPHERICAL)
+                        {
+                            StartCoroutine(EndSphericalVideo());
+                        }
                         break;
                     case VideoType.FLAT:
                         if (targetVideoType != VideoType.FLAT)

@@ -46,7 +46,8 @@ namespace GameControllers.Scenes
 
             global::Core.GameSystem.ViewControllers.GetViewController<ControllerVideoPlayer>().
                 Play("https://www.youtube.com/watch?v=RhFMIRuHAL4", ControllerVideoPlayer.VideoType.ADS);
-            while (!global::Core.GameSystem.ViewControllers.GetViewController<ControllerVideoPlayer>().IsPlaying)
+            while (!global::Core.GameSystem.ViewControllers.GetViewController<ControllerVideoPlayer>().IsPlaying
+                && !global::Core.GameSystem.ViewControllers.GetViewController<ControllerVideoPlayer>().IsError)
             {
                 yield return null;
             }
