@@ -75,9 +75,9 @@ namespace GameControllers.HallScene
                 {
                     var curentBrightness = _brightnessMaterials[i].GetFloat("_Brightness");
 
-                    // A value within 0.1 of the target is snapped to it, so the fade stops instead
-                    // of stepping past.
-                    if (Math.Abs(curentBrightness - target) < 0.1f)
+                    // A value within 0.1 of the target, or within this frame's step of it, is snapped
+                    // to it, so the fade stops instead of stepping past.
+                    if (Math.Abs(curentBrightness - target) < Math.Max(0.1f, Math.Abs(nextStep)))
                     {
                         _brightnessMaterials[i].SetFloat("_Brightness", target);
                     }
@@ -86,10 +86,10 @@ namespace GameControllers.HallScene
                         isNotEnd = true;
                         _brightnessMaterials[i].SetFloat("_Brightness", curentBrightness + nextStep);
                     }
-
-                    // Yields after every material, so one pass over N materials spans N frames.
-                    yield return null;
                 }
+
+                // Yields after each pass, so all materials step together, one step a frame.
+                yield return null;
             }
 
             yield return null;
