@@ -115,6 +115,7 @@ namespace Managers
 	            }
 
 	            setPosterContent(thumbnail, poster);
+	            request.Dispose();
 	        }
 	        
 	        _room = null;
@@ -202,6 +203,7 @@ namespace Managers
 	        {
 	            successCallback.Invoke(request);	            
 	        }
+	        request.Dispose();
 	    }
 	    #endregion
     }

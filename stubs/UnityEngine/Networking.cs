@@ -9,7 +9,7 @@ using System.Text;
 
 namespace UnityEngine.Networking
 {
-    public class UnityWebRequest
+    public class UnityWebRequest : IDisposable
     {
         private static readonly HttpClient _client = new HttpClient(new HttpClientHandler { UseCookies = false });
 
@@ -64,6 +64,12 @@ namespace UnityEngine.Networking
 
         public string GetResponseHeader(string name) =>
             _response != null && _response.Headers.TryGetValues(name, out var values) ? string.Join(", ", values) : null;
+
+        public void Dispose()
+        {
+            _request.Dispose();
+            _response?.Dispose();
+        }
     }
 
     public class WWWForm
