@@ -133,7 +133,8 @@ namespace GameControllers.HallScene
 
         /// <summary>
         /// The fade covers the scene before the sphere moves. It stays until the player reports
-        /// IsPlaying or an error, so the viewer never sees an empty sphere while the clip starts.
+        /// IsPlaying, so the viewer never sees an empty sphere; if the clip can't be opened, it lifts
+        /// on the player's error.
         /// </summary>
         private IEnumerator PlaySphericalVideo(string url)
         {
