@@ -19,9 +19,9 @@ public class ControllerLoadingProcess : SingletoneViewControllerBase
 
         for (int i = 0; i < transform.childCount; i++)
         {
-            var anim = transform.GetChild(i);
-            _animatorsArray[i] = anim.GetComponent<Animator>();
-            anim.localScale = Vector3.zero;
+            var child = transform.GetChild(i);
+            _animatorsArray[i] = child.GetComponent<Animator>();
+            child.localScale = Vector3.zero;
         }
     }
 
