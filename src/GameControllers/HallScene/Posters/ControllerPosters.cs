@@ -33,9 +33,9 @@ namespace GameControllers.HallScene.Posters
         {
             // Progress is slotNumber out of 28, counted in 12.5% steps (eight indicators). For
             // example, slot 14 gives 50%, which raises 4.
-            float v = (poster.slotNumber / 28f) * 100;
+            float percent = (poster.slotNumber / 28f) * 100;
             float step = 12.5f;
-            var countToRise = (int)(v / step);
+            var countToRise = (int)(percent / step);
             loadProcess.RiseRandom(countToRise);
 
             Debug.Log(poster.slotNumber);
