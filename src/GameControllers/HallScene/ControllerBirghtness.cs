@@ -24,7 +24,7 @@ namespace GameControllers.HallScene
             _brightnessMaterials = Resources.LoadAll<Material>("BirghtnessMaterials");
             _brightnessMaterials.ToList().ForEach(x =>
                 {
-                    x.SetFloat("_Brightness", 1f);
+                    x.SetFloat("_Brightness", HIGHT_BRIGHTNESS);
                 });
         }
 
@@ -105,7 +105,7 @@ namespace GameControllers.HallScene
         {
             _brightnessMaterials.ToList().ForEach(x =>
             {
-                x.SetFloat("_Brightness", 1f);
+                x.SetFloat("_Brightness", HIGHT_BRIGHTNESS);
             });
         }
     }
