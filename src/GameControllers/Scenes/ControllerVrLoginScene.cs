@@ -69,7 +69,7 @@ namespace GameControllers.Scenes
             }
         }
 		
-		private void OnSceneChanged(Scene scene1, Scene scene2)
+		private void OnSceneChanged(Scene previous, Scene next)
 		{
 		    EnableCustomEventSystem(false);
 		    SceneManager.activeSceneChanged -= OnSceneChanged;
